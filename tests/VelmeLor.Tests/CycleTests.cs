@@ -71,8 +71,8 @@ namespace VelmeLor.Tests
             Assert.Equal("Detener", ui.Text("BtnStop"));
 
             ui.Click("BtnStartUpload");
-            ui.WaitForResults("En espera...");
-            Assert.Contains("No se encontraron archivos para descargar", ui.Text("txtResults"));
+            // The first cycle took both CSVs.
+            ui.WaitForResults("No se encontraron archivos para descargar");
         }
 
         [Fact]
