@@ -202,6 +202,9 @@ namespace VelmeLor.Tests
 
         public void WaitForMessage(string text) => WaitFor(() => { lock (Messages) return Messages.Contains(text); }, "message \"" + text + "\"");
 
+        /// <summary>Waits until the cycle's thread has ended, as a user waits for the agent to settle.</summary>
+        public void WaitForTheCycleToEnd() => WaitFor(() => Control<Thread>("_workerThread")?.IsAlive != true, "the cycle to end");
+
         public bool Enabled(string control) => (bool)Form.Invoke((Func<bool>)(() => Control<Control>(control).Enabled));
 
         private void CloseMessageBoxes()

@@ -66,7 +66,8 @@ namespace VelmeLor.Tests
             ui.Click("BtnStartUpload");
             ui.WaitForResults("En espera...");
             ui.Click("BtnStop");
-            ui.WaitForResults("Proceso Detenido!");
+            ui.WaitForTheCycleToEnd();
+            Assert.Contains("Proceso Detenido!", ui.Text("txtResults"));
             Assert.True(ui.Enabled("BtnStartUpload"));
             Assert.Equal("Detener", ui.Text("BtnStop"));
 
@@ -145,7 +146,8 @@ namespace VelmeLor.Tests
         {
             ui.Click("BtnStartUpload");
             ui.WaitForMessage(message);
-            ui.WaitFor(() => ui.Enabled("BtnStartUpload"), "Iniciar enabled again");
+            ui.WaitForTheCycleToEnd();
+            Assert.True(ui.Enabled("BtnStartUpload"));
             Assert.DoesNotContain("En espera...", ui.Text("txtResults"));
         }
     }
