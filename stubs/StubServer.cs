@@ -118,14 +118,15 @@ namespace VelmeLorWsStub
                 case "UpdateFormBuilderFileManagementStatus":
                     var id = int.Parse(Arg("id"));
                     var partnerId = Caller(call)[2];
-                    if (id < 1 || id > _handedOut.Count || !File.Exists(_handedOut[id - 1]) || Path.GetFileName(Path.GetDirectoryName(_handedOut[id - 1])) != partnerId)
+                    var file = id >= 1 && id <= _handedOut.Count ? _handedOut[id - 1] : null;
+                    if (file == null || !File.Exists(file) || Path.GetFileName(Path.GetDirectoryName(file)) != partnerId)
                         throw new InvalidOperationException("No file " + id + " waits for partner " + partnerId);
                     if (Arg("status") == "Downloaded")
                     {
                         var done = Directory.CreateDirectory(Path.Combine(_dataDir, "downloaded", partnerId));
-                        var target = Path.Combine(done.FullName, Path.GetFileName(_handedOut[id - 1]));
+                        var target = Path.Combine(done.FullName, Path.GetFileName(file));
                         File.Delete(target);
-                        File.Move(_handedOut[id - 1], target);
+                        File.Move(file, target);
                     }
                     return null;
                 default:
