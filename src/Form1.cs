@@ -43,6 +43,10 @@ namespace VelmeLor
         private EventLog _eventLogger;
         private LoggedInUserVem _loggedInUserVem;
         private readonly long _appId;
+        /// <summary>
+        /// Held for the form's lifetime, so the named mutex stays open while the program runs.
+        /// </summary>
+        private readonly Mutex _mutex;
 
         /// <summary>
         /// Inicialización del formulario
@@ -52,7 +56,7 @@ namespace VelmeLor
             bool createdNew;
             // The named mutex is created already owned. createdNew is false when another process
             // already holds a mutex of this name, which is how a second instance is detected.
-            var mutex = new Mutex(true, "VelmeLorService", out createdNew);
+            _mutex = new Mutex(true, "VelmeLorService", out createdNew);
 
             // The worker thread writes some controls without Invoke: it clears txtResults each
             // cycle and sets lblPercentage during uploads and downloads. This setting keeps
@@ -77,7 +81,7 @@ namespace VelmeLor
             _resume += @"
 [" + DateTime.Now + @"] Iniciando agente ";
 
-            GC.KeepAlive(mutex);
+            GC.KeepAlive(_mutex);
             InitializeComponent();
             InitializaEventLogger();
 
@@ -232,8 +236,8 @@ namespace VelmeLor
         }
         private void BtnSaveConfig_Click(object sender, EventArgs e)
         {
-            CreateOrUpdateFile();
-            MessageBox.Show(@"Información actualizada de manera exitosa.");
+            if (CreateOrUpdateFile())
+                MessageBox.Show(@"Información actualizada de manera exitosa.");
         }
         private void BtnLoadConfig_Click(object sender, EventArgs e)
         {
@@ -282,6 +286,8 @@ namespace VelmeLor
         private void LoadConfig()
         {
             var info = GetConfigVem();
+            // Null: the missing file has just been written from these same fields.
+            if (info == null) return;
 
             if (!string.IsNullOrEmpty(info.PartnerId.ToString()) && info.PartnerId != 0) txtPartnerId.Text = info.PartnerId.ToString();
 
@@ -701,7 +707,7 @@ namespace VelmeLor
         /// <summary>
         /// Crea un archivo de configuracion con los datos proporcionados en los campos de "Configuración" 
         /// </summary>
-        private void CreateOrUpdateFile()
+        private bool CreateOrUpdateFile()
         {
             var exePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
             const string PathF = "\\Config.txt";
@@ -720,7 +726,7 @@ namespace VelmeLor
             {
                 var valid = VerifyTxtValues();
                 if (!valid)
-                    return;
+                    return false;
             }
 
             ticketConnectorVem.AppId = _appId;
@@ -751,6 +757,7 @@ namespace VelmeLor
                 tw.WriteLine(xmlRequest);
                 tw.Close();
             }
+            return true;
         }
 
         /// <summary>
@@ -801,8 +808,10 @@ namespace VelmeLor
         private void UpdateDate(DateTime date, string path)
         {
             // The file is read again, so values saved from the form since the loop started are
-            // kept.
-            var configData = GetConfigVem();
+            // kept. A missing file has just been written from the text boxes and is read back;
+            // with a blank field it was not written, and there is nothing to update.
+            var configData = GetConfigVem() ?? (File.Exists(path) ? GetConfigVem() : null);
+            if (configData == null) return;
 
             // Only the latest run time is stored.
             configData.LastRunList.Clear();
@@ -1076,18 +1085,14 @@ namespace VelmeLor
                 {
                     _workerObject.txtResults.Invoke((MethodInvoker)delegate
                     {
-                        BtnStartUpload.Enabled = true;
-                    });
-                    _workerObject.txtResults.Invoke((MethodInvoker)delegate
-                    {
                         BtnStop.Enabled = false;
                     });
                     _workerObject.txtResults.Invoke((MethodInvoker)delegate
                     {
                         _workerObject._stop = true;
                     });
-                    // Remaining files are left untouched, and the buttons are set back for a new
-                    // start.
+                    // Remaining files are left untouched. Start is enabled again by BeginProcess once
+                    // its loop has ended, so no second worker starts while this one runs.
                     break;
                 }
             }
@@ -1282,10 +1287,6 @@ namespace VelmeLor
                 {
                     _workerObject.txtResults.Invoke((MethodInvoker)delegate
                     {
-                        BtnStartUpload.Enabled = true;
-                    });
-                    _workerObject.txtResults.Invoke((MethodInvoker)delegate
-                    {
                         BtnStop.Enabled = false;
                     });
                     _workerObject.txtResults.Invoke((MethodInvoker)delegate
@@ -1425,7 +1426,8 @@ namespace VelmeLor
             if (!valid)
                 return;
 
-            var configData = GetConfigVem();
+            // A missing file is first written from the text boxes, which were just checked, then read.
+            var configData = GetConfigVem() ?? GetConfigVem();
             // The stored flag and the button label flip together. The label names the action the
             // next click will take.
             if (configData.Autorun == false)

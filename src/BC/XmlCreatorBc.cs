@@ -85,11 +85,11 @@ namespace VelmeLor.BC
 
                 var partnerId = root.Attribute("PartnerId");
                 if (partnerId != null)
-                    configVem.PartnerId = System.Convert.ToDouble(partnerId.Value);
+                    configVem.PartnerId = System.Convert.ToDouble(partnerId.Value, System.Globalization.CultureInfo.InvariantCulture);
 
                 var appId = root.Attribute("AppId");
                 if (appId != null)
-                    configVem.AppId = System.Convert.ToDouble(appId.Value);
+                    configVem.AppId = System.Convert.ToDouble(appId.Value, System.Globalization.CultureInfo.InvariantCulture);
 
                 var downloadPth = root.Attribute("DownloadPath");
                 if (downloadPth != null)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace VelmeLor.Tests
@@ -74,6 +75,35 @@ namespace VelmeLor.Tests
             ui.Click("BtnStartUpload");
             // The first cycle took both CSVs.
             ui.WaitForResults("No se encontraron archivos para descargar");
+        }
+
+        [Fact]
+        public void DetenerDuringTheUploadKeepsIniciarOffUntilTheCycleHasEnded()
+        {
+            Agent.WriteConfig();
+
+            Agent.Run(typeof(CycleTests), nameof(StopsDuringTheUpload));
+
+            // Detener took effect after the first file, whichever the folder listed first.
+            Assert.Matches("\tdemo\tCarga terminada, archivos cargados: [01] de 3", Agent.AppLog);
+        }
+
+        public static void StopsDuringTheUpload(Ui ui)
+        {
+            var results = ui.Control<TextBox>("txtResults");
+            bool? iniciarOnWhileTheCycleRuns = null;
+            ui.Form.Invoke((Action)(() => results.TextChanged += (sender, e) =>
+            {
+                // The worker waits while this runs on the window's thread.
+                if (results.Text.Contains("Subiendo archivo") && ui.Control<Button>("BtnStop").Text == "Detener")
+                    ui.Control<Button>("BtnStop").PerformClick();
+                if (results.Text.Contains("Carga terminada") && iniciarOnWhileTheCycleRuns == null)
+                    iniciarOnWhileTheCycleRuns = ui.Control<Button>("BtnStartUpload").Enabled;
+            }));
+            ui.Click("BtnStartUpload");
+            ui.WaitForTheCycleToEnd();
+            Assert.False(iniciarOnWhileTheCycleRuns);
+            Assert.True(ui.Enabled("BtnStartUpload"));
         }
 
         [Fact]

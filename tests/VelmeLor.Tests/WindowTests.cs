@@ -41,6 +41,7 @@ namespace VelmeLor.Tests
             var output = Agent.Run(typeof(WindowTests), nameof(SavesConfiguration));
 
             Assert.Contains("MessageBox: Ingresa el Token", output);
+            Assert.Single(output.Split('\n'), line => line.StartsWith("MessageBox: Información actualizada"));
             var config = Agent.ReadConfig();
             Assert.Equal(("otro", "nuevo-token", 7d, "/tmp/otra"), (config.UserName, config.Token, config.PartnerId, config.DownloadPath));
         }
