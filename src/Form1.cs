@@ -81,7 +81,6 @@ namespace VelmeLor
             _resume += @"
 [" + DateTime.Now + @"] Iniciando agente ";
 
-            GC.KeepAlive(_mutex);
             InitializeComponent();
             InitializaEventLogger();
 
