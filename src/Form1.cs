@@ -452,7 +452,7 @@ namespace VelmeLor
 ";
 
                     
-                    var downloadSuccess = GetFormBuilderCvsFilesToDownload(webService, _loggedInUserVem); 
+                    var downloadSuccess = GetFormBuilderCsvFilesToDownload(webService, _loggedInUserVem); 
                     // Files whose status was not updated stay pending on the service and are
                     // fetched again next cycle.
                     if (!downloadSuccess)
@@ -1104,17 +1104,17 @@ namespace VelmeLor
         /// <param name="webService"></param>
         /// <param name="loggedInUserVem"></param>
         /// <returns></returns>
-        private bool GetFormBuilderCvsFilesToDownload(VelmeLor.VelmeLorWs.VelmeLorWs webService, LoggedInUserVem loggedInUserVem)
+        private bool GetFormBuilderCsvFilesToDownload(VelmeLor.VelmeLorWs.VelmeLorWs webService, LoggedInUserVem loggedInUserVem)
         {
             try
             {
                 if (!_workerObject.IsHandleCreated)
                     _workerObject.CreateControl();
 
-                var formBuilderCvsFiles = webService.GetCsvFilesToDownload(loggedInUserVem);
+                var formBuilderCsvFiles = webService.GetCsvFilesToDownload(loggedInUserVem);
 
                 // An empty array is logged as "nothing to download" and the method returns true.
-                if (formBuilderCvsFiles.Length == 0)
+                if (formBuilderCsvFiles.Length == 0)
                 { 
                     _workerObject.txtResults.Invoke((MethodInvoker) delegate
                     {
@@ -1127,10 +1127,10 @@ namespace VelmeLor
                 {
                     _workerObject.txtResults.Invoke((MethodInvoker) delegate
                     {
-                        _workerObject.txtResults.Text += Environment.NewLine + "[" + DateTime.Now + "] Empezando descarga de archivos, " + formBuilderCvsFiles.Length + " archivos encontrados";
+                        _workerObject.txtResults.Text += Environment.NewLine + "[" + DateTime.Now + "] Empezando descarga de archivos, " + formBuilderCsvFiles.Length + " archivos encontrados";
                     });
-                    var success = DownloadScvFiles(formBuilderCvsFiles, webService, loggedInUserVem);
-                    var message = "Descarga finalizada, archivos descargados: " + success + " de " + formBuilderCvsFiles.Length;
+                    var success = DownloadCsvFiles(formBuilderCsvFiles, webService, loggedInUserVem);
+                    var message = "Descarga finalizada, archivos descargados: " + success + " de " + formBuilderCsvFiles.Length;
                     _workerObject.txtResults.Invoke((MethodInvoker) delegate
                     {
                         _workerObject.txtResults.Text += Environment.NewLine + "[" + DateTime.Now + "] " + message;
@@ -1185,7 +1185,7 @@ namespace VelmeLor
         /// <param name="webService"></param>
         /// <param name="loggedInUserVem"></param>
         /// <returns></returns>
-        private long DownloadScvFiles(FormBuilderFileManagementVem[] formBuilderFiles, VelmeLor.VelmeLorWs.VelmeLorWs webService, LoggedInUserVem loggedInUserVem)
+        private long DownloadCsvFiles(FormBuilderFileManagementVem[] formBuilderFiles, VelmeLor.VelmeLorWs.VelmeLorWs webService, LoggedInUserVem loggedInUserVem)
         {
             // The caller only passes a non-empty array, so divide is finite. Progress steps work
             // as in UploadFiles.
@@ -1313,7 +1313,7 @@ namespace VelmeLor
             var full = Path.GetFullPath(Path.Combine(baseFull, fileName));
             // A rooted file name also fails, because Path.Combine then returns the name itself.
             // OrdinalIgnoreCase follows Windows path comparison. The IOException is caught per
-            // file in DownloadScvFiles, and that file is counted as failed.
+            // file in DownloadCsvFiles, and that file is counted as failed.
             if (!full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase))
                 throw new IOException("El nombre de archivo queda fuera de la carpeta de descarga: " + fileName);
             return full;
