@@ -82,7 +82,7 @@ namespace VelmeLor
 [" + DateTime.Now + @"] Iniciando agente ";
 
             InitializeComponent();
-            InitializaEventLogger();
+            InitializeEventLogger();
 
             // Start-up work runs in Shown, after the window handle exists, so the Invoke calls on
             // txtResults can marshal to it.
@@ -265,7 +265,7 @@ namespace VelmeLor
         /// <summary>
         ///  Metodo para iniciar el event logger
         /// </summary>
-        private void InitializaEventLogger()
+        private void InitializeEventLogger()
         {
             _eventLogger = new EventLog();
             // Creating an event source needs administrative rights. Once the source is registered,
@@ -325,8 +325,8 @@ namespace VelmeLor
             };
             if (File.Exists(filePath))
             {
-                var streamReader = File.ReadAllText(filePath);
-                var byteArray = Encoding.UTF8.GetBytes(streamReader);
+                var fileText = File.ReadAllText(filePath);
+                var byteArray = Encoding.UTF8.GetBytes(fileText);
                 var stream = new MemoryStream(byteArray);
                 // A malformed Config.txt makes XDocument.Load throw XmlException, which is not
                 // caught in this method.
@@ -923,8 +923,8 @@ namespace VelmeLor
             };
             if (File.Exists(filePath))
             {
-                var streamReader = File.ReadAllText(filePath);
-                var byteArray = Encoding.UTF8.GetBytes(streamReader);
+                var fileText = File.ReadAllText(filePath);
+                var byteArray = Encoding.UTF8.GetBytes(fileText);
                 var stream = new MemoryStream(byteArray);
                 var xmlData = XDocument.Load(stream);
                 XmlCreatorBc.GetDataFromXml(xmlData.ToString(), ticketConnectorVem);
@@ -1397,8 +1397,8 @@ namespace VelmeLor
             };
             if (File.Exists(filePath))
             {
-                var streamReader = File.ReadAllText(filePath);
-                var byteArray = Encoding.UTF8.GetBytes(streamReader);
+                var fileText = File.ReadAllText(filePath);
+                var byteArray = Encoding.UTF8.GetBytes(fileText);
                 var stream = new MemoryStream(byteArray);
                 var xmlData = XDocument.Load(stream);
                 XmlCreatorBc.GetDataFromXml(xmlData.ToString(), ticketConnectorVem);

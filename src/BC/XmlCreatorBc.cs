@@ -91,9 +91,9 @@ namespace VelmeLor.BC
                 if (appId != null)
                     configVem.AppId = System.Convert.ToDouble(appId.Value, System.Globalization.CultureInfo.InvariantCulture);
 
-                var downloadPth = root.Attribute("DownloadPath");
-                if (downloadPth != null)
-                    configVem.DownloadPath = downloadPth.Value;
+                var downloadPath = root.Attribute("DownloadPath");
+                if (downloadPath != null)
+                    configVem.DownloadPath = downloadPath.Value;
 
                 var auto = root.Attribute("Autorun");
                 if (auto != null)
