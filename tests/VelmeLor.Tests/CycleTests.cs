@@ -64,8 +64,7 @@ namespace VelmeLor.Tests
 
         public static void StopsAndStartsAgain(Ui ui)
         {
-            ui.Click("BtnStartUpload");
-            ui.WaitForResults("En espera...");
+            RunsOneCycle(ui);
             ui.Click("BtnStop");
             ui.WaitForTheCycleToEnd();
             Assert.Contains("Proceso Detenido!", ui.Text("txtResults"));
@@ -119,8 +118,7 @@ namespace VelmeLor.Tests
 
         public static void ClosesDuringTheWait(Ui ui)
         {
-            ui.Click("BtnStartUpload");
-            ui.WaitForResults("En espera...");
+            RunsOneCycle(ui);
             ui.Form.BeginInvoke((Action)ui.Form.Close);
             Thread.Sleep(60000);
             throw new TimeoutException("The process did not end.");
